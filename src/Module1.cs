@@ -12,14 +12,16 @@ using System.Windows.Forms;
 
 internal unsafe partial class Module1 
 {
+    // The exit list's ends are kept as void*: Mono cannot load a field whose type is a pointer
+    // to a function pointer.
     [FixedAddressValueType]
-    internal static delegate*<void>* __onexitend_app_domain;
+    internal static void* __onexitend_app_domain;
 
     [FixedAddressValueType]
     internal static ulong __exit_list_size_app_domain;
 
     [FixedAddressValueType]
-    internal static delegate*<void>* __onexitbegin_app_domain;
+    internal static void* __onexitbegin_app_domain;
 
     [DllImport("KERNEL32.dll", PreserveSig = true, SetLastError = false, CallingConvention = CallingConvention.Winapi, CharSet = CharSet.None)]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -37,182 +39,182 @@ internal unsafe partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int awa(a.gd* p0, ulong p1, sbyte* p2, sbyte* p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("swscale", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SwsContext* sws_getCachedContext(SwsContext* p0, int p1, int p2, AVPixelFormat p3, int p4, int p5, AVPixelFormat p6, int p7, SwsFilter* p8, SwsFilter* p9, double* p10);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_GetWindowSize(SDL_Window* p0, int* p1, int* p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("ucrtbase.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void _invalid_parameter_noinfo_noreturn();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void* av_mallocz(ulong p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avformat", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_find_best_stream(AVFormatContext* p0, AVMediaType p1, int p2, int p3, AVCodec** p4, int p5);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_PushEvent(SDL_Event* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void av_dict_free(AVDictionary** p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern long av_frame_get_best_effort_timestamp(AVFrame* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_Texture* SDL_CreateTextureFromSurface(SDL_Renderer* p0, SDL_Surface* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avformat", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int avformat_find_stream_info(AVFormatContext* p0, AVDictionary** p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_SetThreadPriority(SDL_ThreadPriority p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("libm", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern double rint(double p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_SetRenderDrawColor(SDL_Renderer* p0, byte p1, byte p2, byte p3, byte p4);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avfilter", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_buffersrc_write_frame(AVFilterContext* p0, AVFrame* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void av_frame_unref(AVFrame* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_SetWindowFullscreen(SDL_Window* p0, uint p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avfilter", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void avfilter_register_all();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_compare_ts(long p0, AVRational p1, long p2, AVRational p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void av_freep(void* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2_ttf", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void TTF_Quit();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void av_packet_unref(AVPacket* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_FillRect(SDL_Surface* p0, SDL_Rect* p1, uint p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("KERNEL32.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_SetWindowTitle(SDL_Window* p0, sbyte* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_Window* SDL_CreateWindow(sbyte* p0, int p1, int p2, int p3, int p4, uint p5);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_CondWait(SDL_cond* p0, SDL_mutex* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_LockMutex(SDL_mutex* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int avcodec_send_packet(AVCodecContext* p0, AVPacket* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_RenderFillRect(SDL_Renderer* p0, SDL_Rect* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("vcruntime140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int __CxxQueryExceptionSize();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_RenderPresent(SDL_Renderer* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("libc", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void* memchr(void* p0, int p1, ulong p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_Renderer* SDL_CreateRenderer(SDL_Window* p0, int p1, uint p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("vcruntime140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avformat", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void av_dump_format(AVFormatContext* p0, int p1, sbyte* p2, int p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern uint SDL_OpenAudioDevice(sbyte* p0, int p1, SDL_AudioSpec* p2, SDL_AudioSpec* p3, int p4);
@@ -221,556 +223,593 @@ internal unsafe partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void* awc(ulong p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_CloseAudioDevice(uint p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern uint SDL_MapRGBA(SDL_PixelFormat* p0, byte p1, byte p2, byte p3, byte p4);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_Surface* SDL_CreateRGBSurface(uint p0, int p1, int p2, int p3, uint p4, uint p5, uint p6, uint p7);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avformat", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int avformat_seek_file(AVFormatContext* p0, int p1, long p2, long p3, long p4, int p5);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int avcodec_decode_subtitle2(AVCodecContext* p0, AVSubtitle* p1, int* p2, AVPacket* p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_CondSignal(SDL_cond* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_PollEvent(SDL_Event* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("vcruntime140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int __CxxDetectRethrow(void* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_SetRenderDrawBlendMode(SDL_Renderer* p0, SDL_BlendMode p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("vcruntime140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_GetWindowPosition(SDL_Window* p0, int* p1, int* p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_frame_get_channels(AVFrame* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void avcodec_free_context(AVCodecContext** p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("vcruntime140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_UpperBlit(SDL_Surface* p0, SDL_Rect* p1, SDL_Surface* p2, SDL_Rect* p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2_ttf", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern _TTF_Font* TTF_OpenFont(sbyte* p0, int p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avformat", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void av_register_all();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_WaitEvent(SDL_Event* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_ShowWindow(SDL_Window* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avformat", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern AVFormatContext* avformat_alloc_context();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("ucrtbase.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int strcpy_s(sbyte* p0, ulong p1, sbyte* p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_SetTextureBlendMode(SDL_Texture* p0, SDL_BlendMode p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_get_channel_layout_nb_channels(ulong p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern uint SDL_GetThreadID(SDL_Thread* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern long av_get_default_channel_layout(int p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_samples_get_buffer_size(int* p0, int p1, int p2, AVSampleFormat p3, int p4);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern AVCodecContext* avcodec_alloc_context3(AVCodec* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern sbyte* av_strdup(sbyte* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern long av_rescale_rnd(long p0, long p1, long p2, AVRounding p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("swresample", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SwrContext* swr_alloc_set_opts(SwrContext* p0, long p1, AVSampleFormat p2, int p3, long p4, AVSampleFormat p5, int p6, int p7, void* p8);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2_ttf", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_Surface* TTF_RenderText_Solid(_TTF_Font* p0, sbyte* p1, SDL_Color p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_mutex* SDL_CreateMutex();
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal unsafe static extern void EnterPlayer();
+    internal unsafe static void EnterPlayer()
+    {
+        // The first player sets up SDL and its fonts; the module lock keeps the count whole.
+        EnterLock();
+        try
+        {
+            if (players++ == 0)
+            {
+                SDL_Init(SDL_INIT_VIDEO | SDL_INIT_AUDIO | SDL_INIT_EVENTS);
+                TTF_Init();
+            }
+        }
+        finally
+        {
+            ExitLock();
+        }
+    }
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2_ttf", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int TTF_Init();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avfilter", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int avfilter_link(AVFilterContext* p0, uint p1, AVFilterContext* p2, uint p3);
 
+    [DllImport("libc", EntryPoint = "free", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void delete(void* p0, ulong p1);
 
+    [DllImport("libc", EntryPoint = "free", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void delete(void* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_QueryTexture(SDL_Texture* p0, uint* p1, int* p2, int* p3, int* p4);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_Surface* SDL_LoadBMP_RW(SDL_RWops* p0, int p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_SetWindowPosition(SDL_Window* p0, int p1, int p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_Texture* SDL_CreateTexture(SDL_Renderer* p0, uint p1, int p2, int p3, int p4);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_UnlockMutex(SDL_mutex* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_UnlockTexture(SDL_Texture* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("vcruntime140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int __std_type_info_compare(__std_type_info_data* p0, __std_type_info_data* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern uint SDL_GetWindowID(SDL_Window* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void avsubtitle_free(AVSubtitle* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("vcruntime140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void __std_exception_copy(__std_exception_data* p0, __std_exception_data* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("swresample", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int swr_init(SwrContext* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int avcodec_open2(AVCodecContext* p0, AVCodec* p1, AVDictionary** p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int avcodec_receive_frame(AVCodecContext* p0, AVFrame* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_ShowCursor(int p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("swresample", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int swr_convert(SwrContext* p0, byte** p1, int p2, byte** p3, int p4);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("KERNEL32.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int ReleaseMutex(void* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avfilter", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int avfilter_graph_create_filter(AVFilterContext** p0, AVFilter* p1, sbyte* p2, sbyte* p3, void* p4, AVFilterGraph* p5);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avfilter", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_buffersrc_add_frame(AVFilterContext* p0, AVFrame* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avformat", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void avformat_close_input(AVFormatContext** p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_Delay(uint p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_strerror(int p0, sbyte* p1, ulong p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern sbyte* av_get_sample_fmt_name(AVSampleFormat p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_dict_set(AVDictionary** p0, sbyte* p1, sbyte* p2, int p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_Quit();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("KERNEL32.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern uint WaitForSingleObject(void* p0, uint p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_bool SDL_SetHint(sbyte* p0, sbyte* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avfilter", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_buffersink_get_frame(AVFilterContext* p0, AVFrame* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern long av_gettime();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern sbyte* SDL_GetError();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("msvcp140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void awd(sbyte* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("msvcp140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void awe(sbyte* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("msvcp140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void awf();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avformat", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern AVProgram* av_find_program_from_stream(AVFormatContext* p0, AVProgram* p1, int p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("swresample", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void swr_free(SwrContext** p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void* av_malloc(ulong p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_Init(uint p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern AVSampleFormat av_get_packed_sample_fmt(AVSampleFormat p0);
 
+    [DllImport("libc", EntryPoint = "malloc", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void* @new(ulong p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("swresample", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern long swr_get_delay(SwrContext* p0, long p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2_ttf", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_Surface* TTF_RenderUTF8_Blended_Wrapped(_TTF_Font* p0, sbyte* p1, SDL_Color p2, uint p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int avcodec_parameters_to_context(AVCodecContext* p0, AVCodecParameters* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avfilter", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int avfilter_graph_config(AVFilterGraph* p0, void* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("ucrtbase.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern _iobuf* __acrt_iob_func(uint p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("swscale", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int sws_scale(SwsContext* p0, byte** p1, int* p2, int p3, int p4, byte** p5, int* p6);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void avcodec_register_all();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avformat", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern AVRational av_guess_frame_rate(AVFormatContext* p0, AVStream* p1, AVFrame* p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void av_free(void* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern long av_rescale_q(long p0, AVRational p1, AVRational p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("vcruntime140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avformat", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_read_frame(AVFormatContext* p0, AVPacket* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_WaitThread(SDL_Thread* p0, int* p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avfilter", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern AVFilter* avfilter_get_by_name(sbyte* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("ucrtbase.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern short _dtest(double* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_cond* SDL_CreateCond();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern AVCodec* avcodec_find_decoder(AVCodecID p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void av_codec_set_pkt_timebase(AVCodecContext* p0, AVRational p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_PauseAudioDevice(uint p0, int p1);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_RenderClear(SDL_Renderer* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avfilter", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern AVFilterGraph* avfilter_graph_alloc();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("libc", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void* memmove(void* p0, void* p1, ulong p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_RenderCopy(SDL_Renderer* p0, SDL_Texture* p1, SDL_Rect* p2, SDL_Rect* p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_MixAudioFormat(byte* p0, byte* p1, ushort p2, uint p3, int p4);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avcodec", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void avcodec_flush_buffers(AVCodecContext* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avformat", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int avformat_open_input(AVFormatContext** p0, sbyte* p1, AVInputFormat* p2, AVDictionary** p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int SDL_LockTexture(SDL_Texture* p0, SDL_Rect* p1, void** p2, int* p3);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_SetWindowSize(SDL_Window* p0, int p1, int p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern ulong av_strlcpy(sbyte* p0, sbyte* p1, ulong p2);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void SDL_RaiseWindow(SDL_Window* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("SDL2", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern SDL_RWops* SDL_RWFromMem(void* p0, int p1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static extern bool LeavePlayer();
+    internal unsafe static bool LeavePlayer()
+    {
+        // The last player shuts SDL down again; the result says whether this was the last.
+        EnterLock();
+        try
+        {
+            if (--players != 0)
+            {
+                return false;
+            }
+            TTF_Quit();
+            SDL_Quit();
+            return true;
+        }
+        finally
+        {
+            ExitLock();
+        }
+    }
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avfilter", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void avfilter_graph_free(AVFilterGraph** p0);
 
+    [DllImport("libc", EntryPoint = "free", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void awg(void* p0, ulong p1);
 
+    [DllImport("libc", EntryPoint = "free", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void awg(void* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("avutil", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int av_image_alloc(byte** p0, int* p1, int p2, int p3, AVPixelFormat p4, int p5);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("vcruntime140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void __std_exception_destroy(__std_exception_data* p0);
@@ -779,17 +818,17 @@ internal unsafe partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void* _getFiberPtrId();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("ucrtbase.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void _cexit();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("KERNEL32.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void Sleep(uint p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("libc", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void abort();
@@ -798,12 +837,12 @@ internal unsafe partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void __security_init_cookie();
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("vcruntime140.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-    [DllImport("", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
+    [DllImport("ucrtbase.dll", PreserveSig = true, SetLastError = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal unsafe static extern void terminate();
@@ -847,6 +886,7 @@ internal unsafe partial class Module1
 
     internal unsafe static void ReleaseStreamBuffer(_Stream.ah* p, byte* ptr)
     {
+        av_free(ptr);
     }
 
     internal unsafe static void DestroySecondList(std.cd* p)
@@ -1948,7 +1988,7 @@ internal unsafe partial class Module1
     {
         // A zero stored value means no handle; otherwise the stored value is a GCHandle converted
         // back from its integer form and returned boxed.
-        if (aah != null)
+        if (aah != 0)
         {
             nint value = new IntPtr(aah);
             return (ValueType)GCHandle.FromIntPtr(value);
