@@ -53,14 +53,21 @@ namespace ffmodule
 
         public void SetKeys(PlayerCommand command, params Keys[] keys)
         {
-            delegate*<_FFplayer._FFplayerFuncs*, SDL_Event*, int>[] handlers =
+            delegate*<_FFplayer._FFplayerFuncs*, SDL_Event*, int> handler = command switch
             {
-                &Module1.OnStopEvent, &Module1.OnCommandEvent, &Module1.OnFirstCommandEvent, &Module1.OnSecondCommandEvent,
-                &Module1.OnSetModeZero, &Module1.OnSetModeOne, &Module1.OnSetModeThree, &Module1.OnStepForward, &Module1.OnStepBackward
+                PlayerCommand.Stop => &Module1.OnStopEvent,
+                PlayerCommand.Pause => &Module1.OnCommandEvent,
+                PlayerCommand.FullScreen => &Module1.OnFirstCommandEvent,
+                PlayerCommand.OriginalSize => &Module1.OnSecondCommandEvent,
+                PlayerCommand.NextVideo => &Module1.OnSetModeZero,
+                PlayerCommand.NextAudio => &Module1.OnSetModeOne,
+                PlayerCommand.NextSubtitle => &Module1.OnSetModeThree,
+                PlayerCommand.NextChapter => &Module1.OnStepForward,
+                _ => &Module1.OnStepBackward
             };
             foreach (Keys key in keys)
             {
-                Module1.BindKey(player, key, handlers[(int)command]);
+                Module1.BindKey(player, key, handler);
             }
         }
 

@@ -1,0 +1,141 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using ffmodule;
+using Xunit;
+
+public unsafe class PlayerTests
+{
+    private static int Send(_FFplayer* p, delegate*<_FFplayer._FFplayerFuncs*, SDL_Event*, int> handler)
+    {
+        SDL_Event e = default;
+        return handler(&p->funcs, &e);
+    }
+
+    [Fact]
+    public void HandlersActOnAnOpenedPlayer()
+    {
+        _FFplayer* p = Module1.CreatePlayer();
+        using (Stream stream = File.OpenRead(Media.File))
+        {
+            Assert.Equal(0, Module1.OpenPlayer(p, stream, "test.mkv"));
+            Assert.Equal(1, p->audioStream);
+            Assert.Equal(0, Send(p, &Module1.OnSetModeOne));
+            Assert.Equal(2, p->audioStream);
+            Assert.True(p->audioCodec != null);
+            Send(p, &Module1.OnSetModeOne);
+            Assert.Equal(1, p->audioStream);
+            Send(p, &Module1.OnSetModeZero);
+            Send(p, &Module1.OnSetModeThree);
+            Assert.Equal(0, p->videoStream);
+            Assert.Equal(3, p->subtitleStream);
+            Send(p, &Module1.OnStepForward);
+            Assert.Equal(1, p->seekRequest);
+            Assert.Equal(1500000L, p->seekTarget);
+            Send(p, &Module1.OnStepBackward);
+            Assert.Equal(0L, p->seekTarget);
+            Send(p, &Module1.OnCommandEvent);
+            Assert.Equal(1, p->paused);
+            double clock = Module1.GetClock(p);
+            Thread.Sleep(50);
+            Assert.Equal(clock, Module1.GetClock(p));
+            Send(p, &Module1.OnCommandEvent);
+            Assert.Equal(0, p->paused);
+            Send(p, &Module1.OnFirstCommandEvent);
+            Assert.Equal(1, p->screen->fullScreen);
+            Send(p, &Module1.OnFirstCommandEvent);
+            Module1.SDL_SetWindowSize(p->screen->window, 100, 80);
+            Send(p, &Module1.OnSecondCommandEvent);
+            int width, height;
+            Module1.SDL_GetWindowSize(p->screen->window, &width, &height);
+            Assert.Equal(320, width);
+            Assert.Equal(240, height);
+            Assert.Equal(0, Send(p, &Module1.OnIgnoredEvent));
+            Assert.Equal(1, Send(p, &Module1.OnStopEvent));
+            Assert.True(p->format == null && p->screen == null && p->input == null && p->audioDevice == 0);
+            Assert.Equal(-1, Send(p, &Module1.OnStopAndQuitEvent));
+        }
+        Module1.DeletePlayer(p);
+    }
+
+    [Fact]
+    public void PlaysToItsEndWithPicturesSoundAndSubtitle()
+    {
+        File.Delete(Media.SoundFile);
+        _FFplayer* p = Module1.CreatePlayer();
+        bool pictureShown = false, subtitleDrawn = false;
+        using (Stream stream = File.OpenRead(Media.File))
+        {
+            Thread play = new Thread(() => Module1.PlayStream(p, stream, "test.mkv"));
+            Stopwatch time = Stopwatch.StartNew();
+            play.Start();
+            while (play.IsAlive)
+            {
+                Module1.SDL_LockMutex(p->mutex);
+                pictureShown |= p->screen != null && p->screen->texture != null && p->screen->textureWidth == 320;
+                SubtitlePicture* subtitle = (SubtitlePicture*)Module1.ListFront((void**)&p->subtitles);
+                subtitleDrawn |= subtitle != null && subtitle->texture != null && Module1.Utf8String(subtitle->text) == "Hello subtitle";
+                Module1.SDL_UnlockMutex(p->mutex);
+                Thread.Sleep(20);
+            }
+            Assert.InRange(time.Elapsed.TotalSeconds, 2.5, 10.0);
+        }
+        Module1.DeletePlayer(p);
+        Assert.True(pictureShown);
+        Assert.True(subtitleDrawn);
+        byte[] sound = File.ReadAllBytes(Media.SoundFile);
+        Assert.Contains(sound, b => b != 0);
+    }
+
+    [Fact]
+    public void ABoundKeyRunsItsHandler()
+    {
+        using (Player player = new Player())
+        using (Stream stream = File.OpenRead(Media.File))
+        {
+            player.SetKeys(PlayerCommand.Stop, Keys.Q);
+            Stopwatch time = Stopwatch.StartNew();
+            new Thread(() =>
+            {
+                Thread.Sleep(500);
+                SDL_Event e = default;
+                e.type = 0x300u;
+                e.keySym = Module1.ToSdlKeycode(Keys.Q);
+                Module1.SDL_PushEvent(&e);
+            }).Start();
+            player.Play(stream, "test.mkv");
+            Assert.True(time.Elapsed.TotalSeconds < 2.0);
+        }
+    }
+
+    [Fact]
+    public void StopFromAnotherThreadEndsPlay()
+    {
+        using (Player player = new Player())
+        using (Stream stream = File.OpenRead(Media.File))
+        {
+            Stopwatch time = Stopwatch.StartNew();
+            new Thread(() =>
+            {
+                Thread.Sleep(500);
+                player.Stop();
+            }).Start();
+            player.Play(stream, "test.mkv");
+            Assert.True(time.Elapsed.TotalSeconds < 2.0);
+        }
+    }
+
+    [Fact]
+    public void ABadStreamIsAnError()
+    {
+        StringWriter log = new StringWriter();
+        using (Player player = new Player())
+        {
+            player.Log = log;
+            Assert.Throws<IOException>(() => player.Play(new MemoryStream(new byte[4096]), "bad.mkv"));
+        }
+        Assert.StartsWith("bad.mkv: ", log.ToString());
+    }
+}
