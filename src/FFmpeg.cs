@@ -1,6 +1,5 @@
 // FFmpeg 5.1 types as the module sees them. Opaque where only pointers pass; where the module
 // reads fields, the leading fields of Debian's 5.1 headers, in their order.
-using System.Runtime.InteropServices;
 
 internal enum AVMediaType { AVMEDIA_TYPE_UNKNOWN = -1, AVMEDIA_TYPE_VIDEO, AVMEDIA_TYPE_AUDIO, AVMEDIA_TYPE_DATA, AVMEDIA_TYPE_SUBTITLE }
 

@@ -204,7 +204,10 @@ internal unsafe partial class Module1
         p->audioChannels = wanted.channels;
         if (p->audioDevice == 0)
         {
+            // Without a device the sound stream is left alone, so its packets do not pile up.
             Log(p, new string(SDL_GetError()));
+            avcodec_free_context(&p->audioCodec);
+            p->audioStream = -1;
         }
     }
 

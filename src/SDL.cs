@@ -42,7 +42,6 @@ internal unsafe struct SDL_AudioSpec
 internal unsafe struct SDL_Event
 {
     [FieldOffset(0)] internal uint type;
-    [FieldOffset(8)] internal uint windowID;
     [FieldOffset(12)] internal byte windowEvent;
     [FieldOffset(12)] internal int userCode;
     [FieldOffset(16)] internal void* userData1;

@@ -129,3 +129,53 @@ public unsafe class ModuleTests
         Assert.Equal(method.MethodHandle.GetFunctionPointer(), (IntPtr)pointer);
     }
 }
+
+public unsafe class FreeingTests
+{
+    [Fact]
+    public void ContainersAndPlayerObjectsAreFreed()
+    {
+        std.cd list;
+        Module1.ListInit((void**)&list, 40uL);
+        for (long i = 1; i <= 3; i++)
+        {
+            Module1.ListPushBack((void**)&list, 40uL, (void*)i);
+        }
+        Assert.Equal(1L, (long)Module1.ListPopFront((void**)&list, 40uL));
+        Assert.Equal(2uL, list._Mypair._Mysize);
+        Module1.DestroySecondList(&list);
+
+        std.cb tree = default;
+        Module1.SetKeyHandler((std.dx*)&tree, 27, &Module1.OnStopEvent);
+        Module1.SetKeyHandler((std.dx*)&tree, 32, &Module1.OnCommandEvent);
+        Module1.SetKeyHandler((std.dx*)&tree, 27, &Module1.OnIgnoredEvent);
+        Assert.Equal(2uL, tree._Mypair._Mysize);
+        Assert.True(Module1.FindKeyHandler((std.dx*)&tree, 27) == (delegate*<_FFplayer._FFplayerFuncs*, SDL_Event*, int>)&Module1.OnIgnoredEvent);
+        Assert.True(Module1.FindKeyHandler((std.dx*)&tree, 8) == null);
+        Module1.DestroyTree(&tree);
+
+        // An owned array keeps its count just before it; the block is freed from there.
+        long* block = (long*)Module1.@new(24uL);
+        block[0] = 2;
+        long owned = (long)(block + 1);
+        Module1.DestroyOwnedPointer((std.dr*)&owned);
+
+        VideoPicture picture = default;
+        Module1.av_image_alloc(&picture.data, &picture.linesize, 16, 16, AVPixelFormat.AV_PIX_FMT_BGRA, 1);
+        Module1.DestroyVideoPicture(&picture);
+        Assert.True(picture.data == null);
+
+        SubtitlePicture* subtitle = (SubtitlePicture*)Module1.@new(56uL);
+        *subtitle = default;
+        subtitle->text = Module1.NewUtf8("text");
+        Module1.DeleteSubtitlePicture(subtitle, 0u);
+        Assert.True(subtitle->text == null);
+        Module1.DeleteSubtitlePicture(subtitle, 1u);
+
+        _Stream* stream = Module1.NewStream(new System.IO.MemoryStream());
+        Module1.DeleteStream(stream, 0u);
+        Assert.Equal(0L, stream->stream.handle);
+        Assert.True(stream->avio == null);
+        Module1.delete(stream, 40uL);
+    }
+}
