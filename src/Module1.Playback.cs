@@ -47,25 +47,24 @@ internal unsafe partial class Module1
         SDL_Event e;
         while (p->stopped == 0 ? SDL_WaitEvent(&e) != 0 : SDL_PollEvent(&e) != 0)
         {
-            delegate*<_FFplayer._FFplayerFuncs*, SDL_Event*, int> handler = &OnIgnoredEvent;
             if (e.type == SDL_USEREVENT && e.userData1 == p && e.userCode == RefreshEvent)
             {
                 DisplayPicture(p);
                 continue;
             }
+            // SDL_KEYDOWN with a binding, the player's quit, SDL_WINDOWEVENT_CLOSE; the rest is ignored.
+            delegate*<_FFplayer._FFplayerFuncs*, SDL_Event*, int> handler = e.type == 0x300u ? FindKeyHandler((std.dx*)&p->keys, e.keySym) : null;
             if (e.type == SDL_USEREVENT && e.userData1 == p && e.userCode == QuitEvent)
             {
                 handler = &OnStopAndQuitEvent;
             }
             else if (e.type == 0x200u && e.windowEvent == 14)
             {
-                // SDL_WINDOWEVENT_CLOSE
                 handler = &OnStopEvent;
             }
-            else if (e.type == 0x300u && FindKeyHandler((std.dx*)&p->keys, e.keySym) != null)
+            if (handler == null)
             {
-                // SDL_KEYDOWN
-                handler = FindKeyHandler((std.dx*)&p->keys, e.keySym);
+                handler = &OnIgnoredEvent;
             }
             if (handler(&p->funcs, &e) < 0)
             {
@@ -102,7 +101,7 @@ internal unsafe partial class Module1
             if (p->eof != 0 || ((std.dh*)&p->videoPackets)->_Mysize + ((std.dh*)&p->audioPackets)->_Mysize > QueuedPacketLimit)
             {
                 // At the end, the player quits once every decoder has finished.
-                if (p->eof != 0 && p->quitPosted == 0 && (p->videoCodec == null || p->videoDone != 0) && (p->audioDevice == 0 || p->audioDone != 0))
+                if (p->eof != 0 && p->quitPosted == 0 && (p->videoCodec == null || p->videoDone != 0) && (p->audioCodec == null || p->audioDone != 0))
                 {
                     p->quitPosted = 1;
                     PostPlayerEvent(p, QuitEvent);
