@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 
@@ -161,10 +162,7 @@ internal unsafe partial class Module1
     {
         byte[] data = new byte[size];
         int count = GetStream(&((_Stream*)opaque)->stream).Read(data, 0, size);
-        for (int i = 0; i < count; i++)
-        {
-            buffer[i] = data[i];
-        }
+        Marshal.Copy(data, 0, (IntPtr)buffer, count);
         return count == 0 ? AVERROR_EOF : count;
     }
 
@@ -197,7 +195,7 @@ internal unsafe partial class Module1
         wanted.format = 0x8010;
         wanted.channels = (byte)Math.Min(parameters->channels, 2);
         wanted.samples = 1024;
-        wanted.callback = System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(audioCallback).ToPointer();
+        wanted.callback = Marshal.GetFunctionPointerForDelegate(audioCallback).ToPointer();
         wanted.userdata = p;
         p->audioDevice = SDL_OpenAudioDevice(null, 0, &wanted, null, 0);
         p->audioRate = wanted.freq;
@@ -215,12 +213,9 @@ internal unsafe partial class Module1
     internal static sbyte* NewUtf8(string text)
     {
         byte[] bytes = Encoding.UTF8.GetBytes(text + "\0");
-        byte* copy = (byte*)av_malloc((ulong)bytes.Length);
-        for (int i = 0; i < bytes.Length; i++)
-        {
-            copy[i] = bytes[i];
-        }
-        return (sbyte*)copy;
+        sbyte* copy = (sbyte*)av_malloc((ulong)bytes.Length);
+        Marshal.Copy(bytes, 0, (IntPtr)copy, bytes.Length);
+        return copy;
     }
 
     // Stop: playback ends and what the player opened is released.
