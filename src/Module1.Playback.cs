@@ -207,6 +207,12 @@ internal unsafe partial class Module1
                 SDL_CondWait(p->cond, p->mutex);
                 continue;
             }
+            // After a seek, the pictures before its target are dropped unseen.
+            if (Seconds(p, p->videoStream, frame->pts) < (double)p->seekTarget / AV_TIME_BASE)
+            {
+                av_frame_unref(frame);
+                continue;
+            }
             VideoPicture picture = default;
             InitVideoPicture(&picture);
             picture.width = frame->width;
@@ -419,14 +425,19 @@ internal unsafe partial class Module1
     internal static int DecodeAudio(_FFplayer* p)
     {
         AVFrame* frame = av_frame_alloc();
-        int ret = DecodeFrame(p, p->audioCodec, (void**)&p->audioPackets, frame);
+        AVCodecParameters* parameters = p->format->streams[p->audioStream]->codecpar;
+        int ret;
+        // After a seek, the sound that ends before its target is dropped unheard.
+        while ((ret = DecodeFrame(p, p->audioCodec, (void**)&p->audioPackets, frame)) > 0 && Seconds(p, p->audioStream, frame->pts) + (double)frame->nb_samples / parameters->sample_rate < (double)p->seekTarget / AV_TIME_BASE)
+        {
+            av_frame_unref(frame);
+        }
         if (ret < 0)
         {
             p->audioDone = 1;
         }
         if (ret > 0)
         {
-            AVCodecParameters* parameters = p->format->streams[p->audioStream]->codecpar;
             if (p->swr == null)
             {
                 p->swr = swr_alloc_set_opts(null, av_get_default_channel_layout(p->audioChannels), AVSampleFormat.AV_SAMPLE_FMT_S16, p->audioRate, av_get_default_channel_layout(parameters->channels), (AVSampleFormat)frame->format, parameters->sample_rate, 0, null);

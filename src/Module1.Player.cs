@@ -81,7 +81,7 @@ internal unsafe partial class Module1
     internal static int OpenPlayer(_FFplayer* p, Stream stream, string name)
     {
         acj((long)p);
-        p->stopped = p->paused = p->eof = p->seekRequest = 0;
+        p->seekTarget = p->stopped = p->paused = p->eof = p->seekRequest = 0;
         p->videoDone = p->audioDone = p->quitPosted = 0;
         p->clockBase = 0.0;
         p->clockTime = av_gettime();
@@ -328,6 +328,9 @@ internal unsafe partial class Module1
                     swr_free(&p->swr);
                     p->audioBufferIndex = p->audioBufferSize;
                 }
+                // The read thread seeks to what plays, so the new stream starts there from a key frame.
+                p->seekTarget = (long)(GetClock(p) * AV_TIME_BASE);
+                p->seekRequest = 1;
                 SDL_CondSignal(p->cond);
                 SDL_UnlockMutex(p->mutex);
                 return;

@@ -2,9 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
-// The test media, made once with the ffmpeg command: three seconds of test picture, two sound
-// streams, a text subtitle from 0.2 s to 2.5 s and two chapters split at 1.5 s. SDL runs with
-// its offscreen video driver and writes the sound to a file.
+// The test media, made once with the ffmpeg command: six seconds of test picture with a key frame
+// at 0 and 4 s, two sound streams, a text subtitle from 0.2 s to 2.5 s and two chapters split at
+// 1.5 s. SDL runs with its offscreen video driver and writes the sound to a file.
 internal static class Media
 {
     internal static readonly string Folder = Path.Combine(Path.GetTempPath(), "ffmodule-tests-" + Process.GetCurrentProcess().Id);
@@ -20,9 +20,9 @@ internal static class Media
         Environment.SetEnvironmentVariable("SDL_AUDIODRIVER", "disk");
         Environment.SetEnvironmentVariable("SDL_DISKAUDIOFILE", SoundFile);
         System.IO.File.WriteAllText(Path.Combine(Folder, "s.srt"), "1\n00:00:00,200 --> 00:00:02,500\nHello {\\i1}subtitle{\\i0}\n\n");
-        System.IO.File.WriteAllText(Path.Combine(Folder, "c.txt"), ";FFMETADATA1\n[CHAPTER]\nTIMEBASE=1/1000\nSTART=0\nEND=1500\n[CHAPTER]\nTIMEBASE=1/1000\nSTART=1500\nEND=3000\n");
+        System.IO.File.WriteAllText(Path.Combine(Folder, "c.txt"), ";FFMETADATA1\n[CHAPTER]\nTIMEBASE=1/1000\nSTART=0\nEND=1500\n[CHAPTER]\nTIMEBASE=1/1000\nSTART=1500\nEND=6000\n");
         string media = Path.Combine(Folder, "test.mkv");
-        ProcessStartInfo start = new ProcessStartInfo("ffmpeg", "-v error -y -f lavfi -i testsrc=size=320x240:rate=25:duration=3 -f lavfi -i sine=frequency=440:duration=3 -f lavfi -i sine=frequency=880:duration=3 -i s.srt -i c.txt -map 0 -map 1 -map 2 -map 3 -map_chapters 4 -c:v mpeg4 -c:a aac -c:s srt test.mkv")
+        ProcessStartInfo start = new ProcessStartInfo("ffmpeg", "-v error -y -f lavfi -i testsrc=size=320x240:rate=25:duration=6 -f lavfi -i sine=frequency=440:duration=6 -f lavfi -i sine=frequency=880:duration=6 -i s.srt -i c.txt -map 0 -map 1 -map 2 -map 3 -map_chapters 4 -c:v mpeg4 -g 100 -c:a aac -c:s srt test.mkv")
         {
             WorkingDirectory = Folder,
             UseShellExecute = false

@@ -14,6 +14,14 @@ public unsafe class PlayerTests
         return handler(&p->funcs, &e);
     }
 
+    private static void PushKey(Keys key)
+    {
+        SDL_Event e = default;
+        e.type = 0x300u;
+        e.keySym = Module1.ToSdlKeycode(key);
+        Module1.SDL_PushEvent(&e);
+    }
+
     [Fact]
     public void HandlersActOnAnOpenedPlayer()
     {
@@ -80,13 +88,41 @@ public unsafe class PlayerTests
                 Module1.SDL_UnlockMutex(p->mutex);
                 Thread.Sleep(20);
             }
-            Assert.InRange(time.Elapsed.TotalSeconds, 2.5, 10.0);
+            Assert.InRange(time.Elapsed.TotalSeconds, 5.5, 15.0);
         }
         Module1.DeletePlayer(p);
         Assert.True(pictureShown);
         Assert.True(subtitleDrawn);
         byte[] sound = File.ReadAllBytes(Media.SoundFile);
         Assert.Contains(sound, b => b != 0);
+    }
+
+    // A seek lands on the key frame at 0 s; playing goes on from the target all the same.
+    [Fact]
+    public void ASoundSwitchAndAChapterStepKeepToThePlayingPosition()
+    {
+        _FFplayer* p = Module1.CreatePlayer();
+        using (Stream stream = File.OpenRead(Media.File))
+        {
+            Thread play = new Thread(() => Module1.PlayStream(p, stream, "test.mkv"));
+            play.Start();
+            Thread.Sleep(500);
+            double clock = Module1.GetClock(p);
+            Stopwatch time = Stopwatch.StartNew();
+            // The read thread is seconds ahead of what plays.
+            PushKey(Keys.A);
+            Thread.Sleep(500);
+            double switched = Module1.GetClock(p);
+            PushKey(Keys.Prior);
+            Thread.Sleep(500);
+            double stepped = Module1.GetClock(p), shown = p->picture.pts;
+            Module1.PostPlayerEvent(p, Module1.QuitEvent);
+            play.Join();
+            Assert.True(switched < clock + time.Elapsed.TotalSeconds + 1.0);
+            Assert.InRange(stepped, 1.4, 3.0);
+            Assert.InRange(shown, 1.4, 3.0);
+        }
+        Module1.DeletePlayer(p);
     }
 
     [Fact]
@@ -100,10 +136,7 @@ public unsafe class PlayerTests
             new Thread(() =>
             {
                 Thread.Sleep(500);
-                SDL_Event e = default;
-                e.type = 0x300u;
-                e.keySym = Module1.ToSdlKeycode(Keys.Q);
-                Module1.SDL_PushEvent(&e);
+                PushKey(Keys.Q);
             }).Start();
             player.Play(stream, "test.mkv");
             Assert.True(time.Elapsed.TotalSeconds < 2.0);
