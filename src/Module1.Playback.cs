@@ -112,16 +112,17 @@ internal unsafe partial class Module1
             AVPacket* packet = (AVPacket*)av_mallocz((ulong)sizeof(AVPacket));
             int ret = av_read_frame(p->format, packet);
             SDL_LockMutex(p->mutex);
+            // Only a stream with a decoder is queued: nothing would take another's packets.
             if (ret < 0)
             {
                 p->eof = 1;
                 FreePacket(packet);
             }
-            else if (packet->stream_index == p->videoStream)
+            else if (packet->stream_index == p->videoStream && p->videoCodec != null)
             {
                 ListPushBack((void**)&p->videoPackets, 40uL, packet);
             }
-            else if (packet->stream_index == p->audioStream)
+            else if (packet->stream_index == p->audioStream && p->audioCodec != null)
             {
                 ListPushBack((void**)&p->audioPackets, 40uL, packet);
             }

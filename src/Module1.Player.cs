@@ -293,7 +293,8 @@ internal unsafe partial class Module1
     internal static void adq(long player, int type)
     {
         _FFplayer* p = (_FFplayer*)player;
-        if (p->format == null)
+        // Without a sound device no sound stream is played, so there is none to switch to.
+        if (p->format == null || (type == 1 && p->audioDevice == 0))
         {
             return;
         }

@@ -48,7 +48,11 @@ namespace ffmodule
 
         public void Stop()
         {
-            Module1.PostPlayerEvent(player, Module1.QuitEvent);
+            // A quit posted while nothing plays would end the next Play at once.
+            if (player != null && player->stopped == 0)
+            {
+                Module1.PostPlayerEvent(player, Module1.QuitEvent);
+            }
         }
 
         public void SetKeys(PlayerCommand command, params Keys[] keys)

@@ -125,6 +125,57 @@ public unsafe class PlayerTests
         Module1.DeletePlayer(p);
     }
 
+    // Plays a file and says whether it ended by itself within the time; if not, it is stopped.
+    private static bool PlaysToItsEnd(string media, double seconds, Action during)
+    {
+        _FFplayer* p = Module1.CreatePlayer();
+        bool ended;
+        using (Stream stream = File.OpenRead(media))
+        {
+            Thread play = new Thread(() => Module1.PlayStream(p, stream, Path.GetFileName(media)));
+            play.Start();
+            during();
+            ended = play.Join(TimeSpan.FromSeconds(seconds));
+            if (!ended)
+            {
+                Module1.PostPlayerEvent(p, Module1.QuitEvent);
+                play.Join();
+            }
+        }
+        Module1.DeletePlayer(p);
+        return ended;
+    }
+
+    // A stream without a decoder (an unknown codec tag) must not fill the queue and stall the other.
+    [Fact]
+    public void AStreamWithoutADecoderIsReadPast()
+    {
+        string video = Media.Make("unknown-video.nut", "-f lavfi -i testsrc=size=32x32:rate=100:duration=3 -f lavfi -i sine=duration=3 -c:v mpeg4 -tag:v ABCD -strict -1 -c:a aac");
+        Assert.True(PlaysToItsEnd(video, 10.0, () => { }));
+        string sound = Media.Make("unknown-sound.nut", "-f lavfi -i testsrc=size=32x32:rate=25:duration=3 -f lavfi -i sine=sample_rate=96000:duration=3 -c:v mpeg4 -c:a aac -tag:a ABCD -strict -1");
+        Assert.True(PlaysToItsEnd(sound, 10.0, () => { }));
+    }
+
+    // Without a sound device there is no sound stream to switch to; play still ends.
+    [Fact]
+    public void ASoundSwitchWithoutASoundDeviceLetsPlayEnd()
+    {
+        // The disk driver cannot write to a folder, so the device does not open.
+        Environment.SetEnvironmentVariable("SDL_DISKAUDIOFILE", Media.Folder);
+        try
+        {
+            Assert.True(PlaysToItsEnd(Media.File, 12.0, () =>
+            {
+                Thread.Sleep(500);
+                PushKey(Keys.A);
+            }));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SDL_DISKAUDIOFILE", Media.SoundFile);
+        }
+    }
+
     [Fact]
     public void ABoundKeyRunsItsHandler()
     {
@@ -149,6 +200,8 @@ public unsafe class PlayerTests
         using (Player player = new Player())
         using (Stream stream = File.OpenRead(Media.File))
         {
+            // A stop while nothing plays does not end the next Play.
+            player.Stop();
             Stopwatch time = Stopwatch.StartNew();
             new Thread(() =>
             {
@@ -156,7 +209,7 @@ public unsafe class PlayerTests
                 player.Stop();
             }).Start();
             player.Play(stream, "test.mkv");
-            Assert.True(time.Elapsed.TotalSeconds < 2.0);
+            Assert.InRange(time.Elapsed.TotalSeconds, 0.4, 2.0);
         }
     }
 
