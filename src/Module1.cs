@@ -921,20 +921,20 @@ internal unsafe partial class Module1
     internal unsafe static int OnStopEvent(_FFplayer._FFplayerFuncs* p, SDL_Event* evnt)
     {
         // A return of 1 tells the event loop that playback stopped but the loop keeps running.
-        acj(*(long*)p);
+        acj(p->player);
         return 1;
     }
 
     internal unsafe static int OnStopAndQuitEvent(_FFplayer._FFplayerFuncs* p, SDL_Event* evnt)
     {
         // Same stop as OnStopEvent, but -1 tells the event loop to quit as well.
-        acj(*(long*)p);
+        acj(p->player);
         return -1;
     }
 
     internal unsafe static int OnCommandEvent(_FFplayer._FFplayerFuncs* p, SDL_Event* evnt)
     {
-        aec(*(long*)p);
+        aec(p->player);
         return 0;
     }
 
@@ -942,44 +942,44 @@ internal unsafe partial class Module1
     {
         // Each of these handlers passes a fixed mode value to adq (0, 1 or 3); no handler passes
         // 2.
-        adq(*(long*)p, 0);
+        adq(p->player, 0);
         return 0;
     }
 
     internal unsafe static int OnSetModeOne(_FFplayer._FFplayerFuncs* p, SDL_Event* evnt)
     {
-        adq(*(long*)p, 1);
+        adq(p->player, 1);
         return 0;
     }
 
     internal unsafe static int OnSetModeThree(_FFplayer._FFplayerFuncs* p, SDL_Event* evnt)
     {
-        adq(*(long*)p, 3);
+        adq(p->player, 3);
         return 0;
     }
 
     internal unsafe static int OnStepForward(_FFplayer._FFplayerFuncs* p, SDL_Event* evnt)
     {
         // The step direction is the sign of the second argument: +1 steps forward, -1 steps back.
-        ads(*(long*)p, 1);
+        ads(p->player, 1);
         return 0;
     }
 
     internal unsafe static int OnStepBackward(_FFplayer._FFplayerFuncs* p, SDL_Event* evnt)
     {
-        ads(*(long*)p, -1);
+        ads(p->player, -1);
         return 0;
     }
 
     internal unsafe static int OnFirstCommandEvent(_FFplayer._FFplayerFuncs* p, SDL_Event* evnt)
     {
-        aed(*(long*)p);
+        aed(p->player);
         return 0;
     }
 
     internal unsafe static int OnSecondCommandEvent(_FFplayer._FFplayerFuncs* p, SDL_Event* evnt)
     {
-        aeg(*(long*)p);
+        aeg(p->player);
         return 0;
     }
 
