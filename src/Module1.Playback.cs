@@ -53,7 +53,7 @@ internal unsafe partial class Module1
                 continue;
             }
             // SDL_KEYDOWN with a binding, the player's quit, SDL_WINDOWEVENT_CLOSE; the rest is ignored.
-            delegate*<_FFplayer._FFplayerFuncs*, SDL_Event*, int> handler = e.type == 0x300u ? FindKeyHandler((std.dx*)&p->keys, e.keySym) : null;
+            delegate*<_FFplayer._FFplayerFuncs*, SDL_Event*, int> handler = e.type == 0x300u ? FindKeyHandler(&p->keys._Mypair, e.keySym) : null;
             if (e.type == SDL_USEREVENT && e.userData1 == p && e.userCode == QuitEvent)
             {
                 handler = &OnStopAndQuitEvent;
@@ -98,7 +98,7 @@ internal unsafe partial class Module1
             {
                 Seek(p);
             }
-            if (p->eof != 0 || ((std.dh*)&p->videoPackets)->_Mysize + ((std.dh*)&p->audioPackets)->_Mysize > QueuedPacketLimit)
+            if (p->eof != 0 || p->videoPackets._Mypair._Mysize + p->audioPackets._Mypair._Mysize > QueuedPacketLimit)
             {
                 // At the end, the player quits once every decoder has finished.
                 if (p->eof != 0 && p->quitPosted == 0 && (p->videoCodec == null || p->videoDone != 0) && (p->audioCodec == null || p->audioDone != 0))

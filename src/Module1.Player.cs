@@ -54,7 +54,7 @@ internal unsafe partial class Module1
 
     internal static void BindKey(_FFplayer* p, Keys key, delegate*<_FFplayer._FFplayerFuncs*, SDL_Event*, int> handler)
     {
-        SetKeyHandler((std.dx*)&p->keys, ToSdlKeycode(key), handler);
+        SetKeyHandler(&p->keys._Mypair, ToSdlKeycode(key), handler);
     }
 
     internal static void DeletePlayer(_FFplayer* p)

@@ -79,13 +79,13 @@ internal unsafe partial class Module1
         InitializeDefaultAppDomain(p);
         if (aui() && !zr)
         {
-            SetMessage((iq*)p, "The C++ module failed to load during native initialization.\n");
+            SetMessage(&p->message, "The C++ module failed to load during native initialization.\n");
             _initatexit_m();
             zr = true;
         }
         if (auj() && !zy)
         {
-            SetMessage((iq*)p, "The C++ module failed to load during appdomain initialization.\n");
+            SetMessage(&p->message, "The C++ module failed to load during appdomain initialization.\n");
             // A native start-up that stopped half-way cannot be run again.
             if (__scrt_current_native_startup_state == __scrt_native_startup_state.__scrt_native_startup_initializing)
             {

@@ -871,7 +871,7 @@ internal unsafe partial class Module1
 
     internal unsafe static void DestroyFirstList(std.ca* p)
     {
-        agu((std.dj*)p);
+        agu(&p->_Mypair);
     }
 
     internal unsafe static void DestroyVideoPicture(VideoPicture* p)
@@ -881,7 +881,7 @@ internal unsafe partial class Module1
 
     internal unsafe static void DestroyTree(std.cb* p)
     {
-        aig((std.dx*)p);
+        aig(&p->_Mypair);
     }
 
     internal unsafe static void ReleaseStreamBuffer(_Stream.ah* p, byte* ptr)
@@ -891,17 +891,17 @@ internal unsafe partial class Module1
 
     internal unsafe static void DestroySecondList(std.cd* p)
     {
-        agq((std.dh*)p);
+        agq(&p->_Mypair);
     }
 
     internal unsafe static void DestroyThirdList(std.ce* p)
     {
-        agp((std.df*)p);
+        agp(&p->_Mypair);
     }
 
     internal unsafe static void DestroyFourthList(std.cf* p)
     {
-        agn((std.dd*)p);
+        agn(&p->_Mypair);
     }
 
     internal unsafe static void DestroyTrivialFirst(std.ci* p)
@@ -985,7 +985,7 @@ internal unsafe partial class Module1
 
     internal unsafe static void DestroyFifthList(std.cv* p)
     {
-        afy((std.da*)p);
+        afy(&p->_Mypair);
     }
 
     [SecuritySafeCritical]
@@ -1788,7 +1788,7 @@ internal unsafe partial class Module1
     internal unsafe static void InitializeDefaultAppDomain(LanguageSupport* p)
     {
         // The message is set first so that a failure inside aum reports this stage.
-        SetMessage((iq*)p, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        SetMessage(&p->message, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         aum();
     }
 
@@ -1798,7 +1798,7 @@ internal unsafe partial class Module1
     {
         // DomainUnload is registered so that exit callbacks and final teardown run when the domain
         // unloads.
-        SetMessage((iq*)p, "The C++ module failed to load during registration for the unload events.\n");
+        SetMessage(&p->message, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(DomainUnload);
     }
 
@@ -1884,7 +1884,7 @@ internal unsafe partial class Module1
     {
         // The message handle must exist before Initialize calls SetMessage, so construction
         // allocates it first.
-        InitMessageHandle((iq*)p);
+        InitMessageHandle(&p->message);
         return p;
     }
 
@@ -1892,7 +1892,7 @@ internal unsafe partial class Module1
     internal unsafe static void DestroyLanguageSupport(LanguageSupport* p)
     {
         // Every constructed LanguageSupport must be destroyed exactly once, or its handle leaks.
-        FreeMessageHandle((iq*)p);
+        FreeMessageHandle(&p->message);
     }
 
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -1906,7 +1906,7 @@ internal unsafe partial class Module1
         {
             // The message is set before any step that can fail; later steps overwrite it, so the
             // exception raised on failure names the stage that was running.
-            SetMessage((iq*)p, "The C++ module failed to load.\n");
+            SetMessage(&p->message, "The C++ module failed to load.\n");
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
@@ -1931,7 +1931,7 @@ internal unsafe partial class Module1
             }
             // The message is read from the handle after cleanup has run, so it is whatever stage
             // message was set last before the failure.
-            ThrowModuleLoadException(GetMessage((iq*)p), innerException);
+            ThrowModuleLoadException(GetMessage(&p->message), innerException);
         }
         catch
         {
@@ -1939,7 +1939,7 @@ internal unsafe partial class Module1
             {
                 CleanupAfterFailure(p, null);
             }
-            ThrowModuleLoadException(GetMessage((iq*)p), null);
+            ThrowModuleLoadException(GetMessage(&p->message), null);
         }
     }
 
