@@ -1035,8 +1035,7 @@ internal unsafe partial class Module1
         // A handle with no target is allocated so the slot always holds a valid GCHandle; the
         // target is filled in later through the matching setter, and the handle must be freed
         // exactly once.
-        IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
-        *(long*)p = (long)intPtr.ToPointer();
+        *(long*)p = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt64();
         return p;
     }
 
@@ -1056,8 +1055,7 @@ internal unsafe partial class Module1
     {
         // Same pattern as the text writer slot: an empty handle is allocated now, set later, and
         // freed once.
-        IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
-        *(long*)p = (long)intPtr.ToPointer();
+        *(long*)p = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt64();
         return p;
     }
 
@@ -1119,8 +1117,7 @@ internal unsafe partial class Module1
     {
         // Same pattern: an empty handle is allocated now and must be released with
         // FreeValueTypeHandle.
-        IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
-        *(long*)p = (long)intPtr.ToPointer();
+        *(long*)p = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt64();
         return p;
     }
 
@@ -1158,8 +1155,7 @@ internal unsafe partial class Module1
     {
         // Same pattern for streams: an empty handle is allocated now and must be released with
         // FreeStreamHandle.
-        IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
-        *(long*)p = (long)intPtr.ToPointer();
+        *(long*)p = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt64();
         return p;
     }
 
@@ -1226,7 +1222,7 @@ internal unsafe partial class Module1
     internal unsafe static ulong MaxSize(std.bx* p)
     {
         // Reports the largest signed 64-bit value, 2^63 - 1, as the maximum element count.
-        return 9223372036854775807uL;
+        return long.MaxValue;
     }
 
     internal unsafe static void DestroyTrivialFourth(std.fk* p)
@@ -1977,8 +1973,7 @@ internal unsafe partial class Module1
     {
         // The message slot starts as an empty handle; SetMessage fills it during initialization
         // and FreeMessageHandle releases it.
-        IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
-        *(long*)p = (long)intPtr.ToPointer();
+        *(long*)p = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToInt64();
         return p;
     }
 
@@ -1990,8 +1985,7 @@ internal unsafe partial class Module1
         // back from its integer form and returned boxed.
         if (aah != 0)
         {
-            nint value = new IntPtr(aah);
-            return (ValueType)GCHandle.FromIntPtr(value);
+            return GCHandle.FromIntPtr(new IntPtr(aah));
         }
         return null;
     }
@@ -2106,18 +2100,17 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     internal unsafe static int _initatexit_m()
     {
-        bool flag = true;
         int result = 0;
         // The atexit table is created only if the lock came up; otherwise 0 is returned and no
         // table exists.
-        if (InitializeLock() == flag)
+        if (InitializeLock())
         {
             // 256 bytes hold 32 entries of 8 bytes each, which is why the size below is 32; begin
             // and end start equal, meaning an empty list.
             IntPtr intPtr = Marshal.AllocHGlobal(256);
             // The table address is stored encoded, so every reader must decode it with
             // DecodePointer before use.
-            aaf = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+            aaf = EncodePointer(intPtr.ToPointer());
             aaj = aaf;
             aag = 32uL;
             result = 1;
@@ -2129,13 +2122,12 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     internal unsafe static int _initatexit_app_domain()
     {
-        bool flag = true;
-        if (InitializeLock() == flag)
+        if (InitializeLock())
         {
             // Same layout as the process-wide table: 256 bytes, 32 slots of 8 bytes, begin equal
             // to end for an empty list.
             IntPtr intPtr = Marshal.AllocHGlobal(256);
-            __onexitbegin_app_domain = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+            __onexitbegin_app_domain = EncodePointer(intPtr.ToPointer());
             __onexitend_app_domain = __onexitbegin_app_domain;
             __exit_list_size_app_domain = 32uL;
         }
